@@ -120,10 +120,8 @@ namespace ResizePhoto.Library
                     // The resolution is set on the target before drawing. Only the DPI metadata
                     // changes; the pixel dimensions stay the same.
                     tempBitmap.SetResolution(xDpi, yDpi);
-                    // DrawImage without a size honours the source's own DPI, so a source whose DPI
-                    // differs from the target's is drawn scaled and may not fill the bitmap
-                    // exactly.
-                    graphic.DrawImage(toSaveImage, 0, 0);
+                    // Drawn into the bitmap's own rectangle, so the source's DPI does not scale it.
+                    graphic.DrawImage(toSaveImage, new System.Drawing.Rectangle(0, 0, toSaveImage.Width, toSaveImage.Height));
                     toSaveImage.Dispose();
                     toSaveImage = null;
                 }
