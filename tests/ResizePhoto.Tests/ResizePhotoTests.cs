@@ -85,31 +85,16 @@ namespace ResizePhoto.Tests
                 Assert.Contains(line, output);
         }
 
-        [Fact]
-        public void PhotoAloneIsRewrittenAsJpeg()
+        [Theory]
+        [InlineData("", 40, 30)]
+        [InlineData("/w 100 /H 50 ", 100, 50)]
+        [InlineData("/X 300 /Y 150 ", 40, 30)]
+        public void EachJobRewritesThePhotoAsJpeg(string switches, int width, int height)
         {
             string photo = MakePng(40, 30);
             string output;
-            Assert.Equal(Constants.SUCCES_CODE, Run("/P \"" + photo + "\"", out output));
-            AssertJpeg(photo, 40, 30);
-        }
-
-        [Fact]
-        public void WidthAndHeightResizeThePhoto()
-        {
-            string photo = MakePng(40, 30);
-            string output;
-            Assert.Equal(Constants.SUCCES_CODE, Run("/w 100 /H 50 /P \"" + photo + "\"", out output));
-            AssertJpeg(photo, 100, 50);
-        }
-
-        [Fact]
-        public void ResolutionKeepsThePixelSize()
-        {
-            string photo = MakePng(40, 30);
-            string output;
-            Assert.Equal(Constants.SUCCES_CODE, Run("/X 300 /Y 150 /P \"" + photo + "\"", out output));
-            AssertJpeg(photo, 40, 30);
+            Assert.Equal(Constants.SUCCES_CODE, Run(switches + "/P \"" + photo + "\"", out output));
+            AssertJpeg(photo, width, height);
         }
 
         [Fact]
