@@ -26,8 +26,9 @@ namespace ResizePhoto.Library
 
                 // The pixels are copied into a new bitmap so the source can be disposed before
                 // saving. GDI+ keeps the file from FromFile locked, so saving over the same path
-                // would fail while it is open.
-                Bitmap tempBitmap = new Bitmap(toSaveImage.Width, toSaveImage.Height, toSaveImage.PixelFormat);
+                // would fail while it is open. An indexed source (an 8-bit GIF or PNG) is copied
+                // into a 32 bpp bitmap, because Graphics.FromImage cannot draw on an indexed one.
+                Bitmap tempBitmap = new Bitmap(toSaveImage.Width, toSaveImage.Height, (toSaveImage.PixelFormat & System.Drawing.Imaging.PixelFormat.Indexed) != 0 ? System.Drawing.Imaging.PixelFormat.Format32bppArgb : toSaveImage.PixelFormat);
 
                 using (System.Drawing.Graphics graphic = System.Drawing.Graphics.FromImage(tempBitmap))
                 {
@@ -46,6 +47,7 @@ namespace ResizePhoto.Library
                 // This overwrites the original file. If GetEncoderInfo returns null, Save throws
                 // and the caller gets ERROR_CODE.
                 tempBitmap.Save(imgPath, jpgEncoder, myEncoderParameters);
+                tempBitmap.Dispose();
             }
             catch { retCode = Constants.ERROR_CODE; }
 
@@ -83,6 +85,7 @@ namespace ResizePhoto.Library
                     // is not tied to the file.
                     originalImg.Dispose();
                     originalImg = null;
+                    toSaveImage.Dispose();
                 }
 
                 //Save the image
@@ -91,6 +94,7 @@ namespace ResizePhoto.Library
                 System.Drawing.Imaging.EncoderParameters myEncoderParameters = new System.Drawing.Imaging.EncoderParameters(1);
                 myEncoderParameters.Param[0] = new System.Drawing.Imaging.EncoderParameter(myEncoder, 80L);
                 tempBitmap.Save(imgPath, jpgEncoder, myEncoderParameters);
+                tempBitmap.Dispose();
             }
             catch { retCode = Constants.ERROR_CODE; }
 
@@ -113,13 +117,15 @@ namespace ResizePhoto.Library
                 //Open the image
                 System.Drawing.Image toSaveImage = System.Drawing.Image.FromFile(imgPath);
 
-                Bitmap tempBitmap = new Bitmap(toSaveImage.Width, toSaveImage.Height, toSaveImage.PixelFormat);
+                // An indexed source is copied into a 32 bpp bitmap, as in SaveToJPEG.
+                Bitmap tempBitmap = new Bitmap(toSaveImage.Width, toSaveImage.Height, (toSaveImage.PixelFormat & System.Drawing.Imaging.PixelFormat.Indexed) != 0 ? System.Drawing.Imaging.PixelFormat.Format32bppArgb : toSaveImage.PixelFormat);
 
                 using (System.Drawing.Graphics graphic = System.Drawing.Graphics.FromImage(tempBitmap))
                 {
                     // The resolution is set on the target before drawing. Only the DPI metadata
-                    // changes; the pixel dimensions stay the same.
-                    tempBitmap.SetResolution(xDpi, yDpi);
+                    // changes; the pixel dimensions stay the same. An axis given as 0 keeps the
+                    // photo's own resolution.
+                    tempBitmap.SetResolution(xDpi > 0 ? xDpi : toSaveImage.HorizontalResolution, yDpi > 0 ? yDpi : toSaveImage.VerticalResolution);
                     // Drawn into the bitmap's own rectangle, so the source's DPI does not scale it.
                     graphic.DrawImage(toSaveImage, new System.Drawing.Rectangle(0, 0, toSaveImage.Width, toSaveImage.Height));
                     toSaveImage.Dispose();
@@ -132,6 +138,7 @@ namespace ResizePhoto.Library
                 System.Drawing.Imaging.EncoderParameters myEncoderParameters = new System.Drawing.Imaging.EncoderParameters(1);
                 myEncoderParameters.Param[0] = new System.Drawing.Imaging.EncoderParameter(myEncoder, 80L);
                 tempBitmap.Save(imgPath, jpgEncoder, myEncoderParameters);
+                tempBitmap.Dispose();
             }
             catch { retCode = Constants.ERROR_CODE; }
 

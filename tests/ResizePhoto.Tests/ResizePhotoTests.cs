@@ -44,9 +44,9 @@ namespace ResizePhoto.Tests
             }
         }
 
-        private string MakePng(int width, int height)
+        private string MakePhoto(int width, int height, ImageFormat format)
         {
-            string path = Path.Combine(folder, "photo.png");
+            string path = Path.Combine(folder, "photo");
             using (Bitmap bitmap = new Bitmap(width, height))
             {
                 using (Graphics graphic = Graphics.FromImage(bitmap))
@@ -54,7 +54,7 @@ namespace ResizePhoto.Tests
                     graphic.Clear(Color.Red);
                     graphic.FillRectangle(Brushes.Blue, 0, 0, width / 2, height / 2);
                 }
-                bitmap.Save(path, ImageFormat.Png);
+                bitmap.Save(path, format);
             }
             return path;
         }
@@ -86,12 +86,15 @@ namespace ResizePhoto.Tests
         }
 
         [Theory]
-        [InlineData("", 40, 30)]
-        [InlineData("/w 100 /H 50 ", 100, 50)]
-        [InlineData("/X 300 /Y 150 ", 40, 30)]
-        public void EachJobRewritesThePhotoAsJpeg(string switches, int width, int height)
+        [InlineData("", false, 40, 30)]
+        [InlineData("", true, 40, 30)]
+        [InlineData("/w 100 /H 50 ", false, 100, 50)]
+        [InlineData("/X 300 /Y 150 ", false, 40, 30)]
+        [InlineData("/X 300 /Y 150 ", true, 40, 30)]
+        [InlineData("/Y 150 ", false, 40, 30)]
+        public void EachJobRewritesThePhotoAsJpeg(string switches, bool indexedGif, int width, int height)
         {
-            string photo = MakePng(40, 30);
+            string photo = MakePhoto(40, 30, indexedGif ? ImageFormat.Gif : ImageFormat.Png);
             string output;
             Assert.Equal(Constants.SUCCES_CODE, Run(switches + "/P \"" + photo + "\"", out output));
             AssertJpeg(photo, width, height);
@@ -105,7 +108,7 @@ namespace ResizePhoto.Tests
             Assert.Equal(Constants.ERROR_CODE, Run("/P \"" + missing + "\"", out output));
             Assert.False(File.Exists(missing));
 
-            string photo = MakePng(40, 30);
+            string photo = MakePhoto(40, 30, ImageFormat.Png);
             byte[] before = File.ReadAllBytes(photo);
             Assert.Equal(Constants.ERROR_CODE, Run("/W abc /H 50 /P \"" + photo + "\"", out output));
             Assert.Equal(before, File.ReadAllBytes(photo));
