@@ -155,7 +155,7 @@ namespace ResizePhoto.Library
         {
             // This overload does not dispose originalImg; the caller owns both images.
             Bitmap theImage = new Bitmap(newSize.Width, newSize.Height);
-            Graphics graphic = Graphics.FromImage((Image)theImage);
+            Graphics graphic = Graphics.FromImage(theImage);
             //HighQualityBicubic bicubic mode for resize image
             graphic.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             //DrawImage  resized image
@@ -173,7 +173,7 @@ namespace ResizePhoto.Library
         public static System.Drawing.Image ResizeImageByWidth(System.Drawing.Image toResizeImage, int imageWidth)
         {
             //Calculate the new height
-            float imageRatio = (float)(imageWidth) / (float)(toResizeImage.Width);
+            float imageRatio = (float)imageWidth / toResizeImage.Width;
             // Height keeps the aspect ratio and is truncated. For example, 1000x750 at width 400
             // gives a ratio of 0.4 and a height of 300.
             int imageHeight = (int)(toResizeImage.Height * imageRatio);
