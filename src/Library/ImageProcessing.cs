@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using System.Drawing;
 
 namespace ResizePhoto.Library
@@ -189,10 +188,8 @@ namespace ResizePhoto.Library
         /// <returns></returns>
         private static System.Drawing.Imaging.ImageCodecInfo GetEncoderInfo(String mimeType)
         {
-            int j;
-            System.Drawing.Imaging.ImageCodecInfo[] encoders;
-            encoders = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders();
-            for (j = 0; j < encoders.Length; ++j)
+            System.Drawing.Imaging.ImageCodecInfo[] encoders = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders();
+            for (int j = 0; j < encoders.Length; ++j)
             {
                 // Exact, case-sensitive comparison with the MIME type. The first matching encoder
                 // wins.
