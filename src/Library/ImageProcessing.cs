@@ -25,9 +25,8 @@ namespace ResizePhoto.Library
 
                 // The pixels are copied into a new bitmap so the source can be disposed before
                 // saving. GDI+ keeps the file from FromFile locked, so saving over the same path
-                // would fail while it is open. An indexed source (an 8-bit GIF or PNG) is copied
-                // into a 32 bpp bitmap, because Graphics.FromImage cannot draw on an indexed one.
-                Bitmap tempBitmap = new Bitmap(toSaveImage.Width, toSaveImage.Height, (toSaveImage.PixelFormat & System.Drawing.Imaging.PixelFormat.Indexed) != 0 ? System.Drawing.Imaging.PixelFormat.Format32bppArgb : toSaveImage.PixelFormat);
+                // would fail while it is open.
+                Bitmap tempBitmap = new Bitmap(toSaveImage.Width, toSaveImage.Height, DrawablePixelFormat(toSaveImage));
 
                 using (System.Drawing.Graphics graphic = System.Drawing.Graphics.FromImage(tempBitmap))
                 {
@@ -116,8 +115,7 @@ namespace ResizePhoto.Library
                 //Open the image
                 System.Drawing.Image toSaveImage = System.Drawing.Image.FromFile(imgPath);
 
-                // An indexed source is copied into a 32 bpp bitmap, as in SaveToJPEG.
-                Bitmap tempBitmap = new Bitmap(toSaveImage.Width, toSaveImage.Height, (toSaveImage.PixelFormat & System.Drawing.Imaging.PixelFormat.Indexed) != 0 ? System.Drawing.Imaging.PixelFormat.Format32bppArgb : toSaveImage.PixelFormat);
+                Bitmap tempBitmap = new Bitmap(toSaveImage.Width, toSaveImage.Height, DrawablePixelFormat(toSaveImage));
 
                 using (System.Drawing.Graphics graphic = System.Drawing.Graphics.FromImage(tempBitmap))
                 {
@@ -179,6 +177,15 @@ namespace ResizePhoto.Library
 
             //Resize the image
             return ResizeImage(toResizeImage, new Size(imageWidth, imageHeight));
+        }
+
+        /// <summary>
+        /// Pixel format of the copy that a photo is drawn into: its own, or 32 bpp for an indexed
+        /// photo (an 8-bit GIF or PNG), because Graphics.FromImage cannot draw on an indexed one.
+        /// </summary>
+        private static System.Drawing.Imaging.PixelFormat DrawablePixelFormat(System.Drawing.Image image)
+        {
+            return (image.PixelFormat & System.Drawing.Imaging.PixelFormat.Indexed) != 0 ? System.Drawing.Imaging.PixelFormat.Format32bppArgb : image.PixelFormat;
         }
 
         /// <summary>
